@@ -43,4 +43,4 @@ connectionCostEvents.add_ConnectionDataPlanStatusChanged(id => Console.WriteLine
 Thread.Sleep(TimeSpan.FromSeconds(args.Length > 0 ? int.Parse(args[0]) : 0));
 service.Dispose();
 
-static string Time(uint high, uint low) => DateTime.FromFileTime(((long)high << 32) | low).ToString("u");
+static string Time(uint high, uint low) => DateTime.FromFileTimeUtc(((long)high << 32) | low).ToString("u");
