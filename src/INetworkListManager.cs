@@ -40,6 +40,10 @@ namespace NETWORKLIST
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [return: MarshalAs(UnmanagedType.Interface)]
         INetworkConnection GetNetworkConnection([In] Guid gdNetworkConnectionId);
+        [DispId(5)]
+        bool IsConnectedToInternet { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(5)] get; }
+        [DispId(6)]
+        bool IsConnected { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(6)] get; }
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(7)]
         NLM_CONNECTIVITY GetConnectivity();

@@ -203,6 +203,10 @@ namespace NlmStandIn
 
         public INetworkConnection GetNetworkConnection(Guid gdNetworkConnectionId) => Find(connection => connection.Id == gdNetworkConnectionId);
 
+        bool INetworkListManager.IsConnectedToInternet => IsConnectedToInternet(GetConnectivity());
+
+        bool INetworkListManager.IsConnected => IsConnected(GetConnectivity());
+
         private StandInConnection Find(Func<StandInConnection, bool> match)
         {
             lock (connections)
