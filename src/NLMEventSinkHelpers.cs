@@ -70,10 +70,10 @@ namespace NETWORKLIST
         /// </summary>
         private void Init()
         {
-            IConnectionPoint point2;
-            Guid gUID = new Guid("DCB0000B-570F-4A9B-8D69-199FDBA5723B");
-            this.m_ConnectionPointContainer.FindConnectionPoint(ref gUID, out point2);
-            this.m_ConnectionPoint = (IConnectionPoint) point2;
+            IConnectionPoint connectionPoint;
+            Guid guid = new Guid("DCB0000B-570F-4A9B-8D69-199FDBA5723B");
+            this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out connectionPoint);
+            this.m_ConnectionPoint = (IConnectionPoint) connectionPoint;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -87,18 +87,18 @@ namespace NETWORKLIST
             // cookies change together.
             lock (this)
             {
-                int num;
+                int cookie;
                 if (this.m_ConnectionPoint == null)
                 {
                     this.Init();
                 }
-                INetworkConnectionCostEvents_SinkHelper provideDelegate = new INetworkConnectionCostEvents_SinkHelper();
+                INetworkConnectionCostEvents_SinkHelper helper = new INetworkConnectionCostEvents_SinkHelper();
                 // Advise hands back the cookie that Unadvise later needs. If Advise throws,
                 // nothing is added to the list.
-                this.m_ConnectionPoint.Advise(provideDelegate, out num);
-                provideDelegate.m_dwCookie = num;
-                provideDelegate.m_ConnectionCostChangedDelegate = handler;
-                this.m_aEventSinkHelpers.Add(provideDelegate);
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_ConnectionCostChangedDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -111,16 +111,16 @@ namespace NETWORKLIST
         {
             lock (this)
             {
-                int num;
+                int cookie;
                 if (this.m_ConnectionPoint == null)
                 {
                     this.Init();
                 }
-                INetworkConnectionCostEvents_SinkHelper provideDelegate = new INetworkConnectionCostEvents_SinkHelper();
-                this.m_ConnectionPoint.Advise(provideDelegate, out num);
-                provideDelegate.m_dwCookie = num;
-                provideDelegate.m_ConnectionDataPlanStatusChangedDelegate = handler;
-                this.m_aEventSinkHelpers.Add(provideDelegate);
+                INetworkConnectionCostEvents_SinkHelper helper = new INetworkConnectionCostEvents_SinkHelper();
+                this.m_ConnectionPoint.Advise(helper, out cookie);
+                helper.m_dwCookie = cookie;
+                helper.m_ConnectionDataPlanStatusChangedDelegate = handler;
+                this.m_aEventSinkHelpers.Add(helper);
             }
         }
 
@@ -154,8 +154,8 @@ namespace NETWORKLIST
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num = this.m_aEventSinkHelpers.Count;
-                    for (int i = 0; i < num; i++)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    for (int i = 0; i < count; i++)
                     {
                         INetworkConnectionCostEvents_SinkHelper helper = (INetworkConnectionCostEvents_SinkHelper) this.m_aEventSinkHelpers[i];
                         // Delegate equality compares target and method, so a freshly built
@@ -164,17 +164,17 @@ namespace NETWORKLIST
                         {
                             this.m_aEventSinkHelpers.RemoveAt(i);
                             this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
-                            // num was counted before RemoveAt, so num <= 1 means the list is now
+                            // count was read before RemoveAt, so count <= 1 means the list is now
                             // empty. With one helper left, it is removed, the connection point is
                             // released, and both fields go null so the next add calls Init again.
-                            if (num <= 1)
+                            if (count <= 1)
                             {
                                 Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                 this.m_ConnectionPoint = null;
                                 this.m_aEventSinkHelpers = null;
                             }
                             // The break is required: RemoveAt shifted the list, so continuing up
-                            // to the old num would index past its end.
+                            // to the old count would index past its end.
                             break;
                         }
                     }
@@ -192,15 +192,15 @@ namespace NETWORKLIST
             {
                 if (this.m_aEventSinkHelpers != null)
                 {
-                    int num = this.m_aEventSinkHelpers.Count;
-                    for (int i = 0; i < num; i++)
+                    int count = this.m_aEventSinkHelpers.Count;
+                    for (int i = 0; i < count; i++)
                     {
                         INetworkConnectionCostEvents_SinkHelper helper = (INetworkConnectionCostEvents_SinkHelper) this.m_aEventSinkHelpers[i];
                         if ((helper.m_ConnectionDataPlanStatusChangedDelegate != null) && helper.m_ConnectionDataPlanStatusChangedDelegate.Equals(handler))
                         {
                             this.m_aEventSinkHelpers.RemoveAt(i);
                             this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
-                            if (num <= 1)
+                            if (count <= 1)
                             {
                                 Marshal.ReleaseComObject(this.m_ConnectionPoint);
                                 this.m_ConnectionPoint = null;
