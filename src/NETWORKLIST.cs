@@ -61,7 +61,7 @@ namespace NETWORKLIST
 			// IID of the outgoing event interface whose connection point is requested.
 			Guid guid = new Guid(new byte[] { 1, 0, 176, 220, 15, 87, 155, 74, 141, 105, 25, 159, 219, 165, 114, 59 });
 			m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)ppCP;
+			m_ConnectionPoint = ppCP;
 			m_aEventSinkHelpers = new System.Collections.ArrayList();
 		}
 
@@ -215,7 +215,7 @@ namespace NETWORKLIST
 			// IID of this provider's event interface.
 			Guid guid = new Guid(new byte[] { 9, 0, 176, 220, 15, 87, 155, 74, 141, 105, 25, 159, 219, 165, 114, 59 });
 			m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)ppCP;
+			m_ConnectionPoint = ppCP;
 			m_aEventSinkHelpers = new System.Collections.ArrayList();
 		}
 
@@ -405,7 +405,7 @@ namespace NETWORKLIST
 			System.Runtime.InteropServices.ComTypes.IConnectionPoint ppCP = null;
 			Guid guid = new Guid(new byte[] { 4, 0, 176, 220, 15, 87, 155, 74, 141, 105, 25, 159, 219, 165, 114, 59 });
 			m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)ppCP;
+			m_ConnectionPoint = ppCP;
 			m_aEventSinkHelpers = new System.Collections.ArrayList();
 		}
 
@@ -670,7 +670,7 @@ namespace NETWORKLIST
 			System.Runtime.InteropServices.ComTypes.IConnectionPoint ppCP = null;
 			Guid guid = new Guid(new byte[] { 7, 0, 176, 220, 15, 87, 155, 74, 141, 105, 25, 159, 219, 165, 114, 59 });
 			m_ConnectionPointContainer.FindConnectionPoint(ref guid, out ppCP);
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)ppCP;
+			m_ConnectionPoint = ppCP;
 			m_aEventSinkHelpers = new System.Collections.ArrayList();
 		}
 

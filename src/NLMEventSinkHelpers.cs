@@ -73,7 +73,7 @@ namespace NETWORKLIST
             IConnectionPoint connectionPoint;
             Guid guid = new Guid("DCB0000B-570F-4A9B-8D69-199FDBA5723B");
             this.m_ConnectionPointContainer.FindConnectionPoint(ref guid, out connectionPoint);
-            this.m_ConnectionPoint = (IConnectionPoint) connectionPoint;
+            this.m_ConnectionPoint = connectionPoint;
             this.m_aEventSinkHelpers = new ArrayList();
         }
 
