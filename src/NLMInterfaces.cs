@@ -22,7 +22,7 @@ namespace NETWORKLIST
     [Guid("DCB00006-570F-4A9B-8D69-199FDBA5723B"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable), ComImport]
     public interface IEnumNetworkConnections : IEnumerable
     {
-        [DispId(-4), TypeLibFunc((short) 0x41)]
+        [DispId(-4), TypeLibFunc(TypeLibFuncFlags.FRestricted | TypeLibFuncFlags.FHidden)]
         [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType="System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         new IEnumerator GetEnumerator();
